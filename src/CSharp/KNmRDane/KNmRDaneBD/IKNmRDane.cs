@@ -6,7 +6,7 @@ namespace KNmRDaneBD
     [ComVisible(true), Guid("756371DB-B5FC-4314-83EC-4597C686D465")]
     public interface IKNmRDane
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStPuerto);
 
         int ProgramLogin(
              object p_data_in,

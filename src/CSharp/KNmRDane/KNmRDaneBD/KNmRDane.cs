@@ -23,8 +23,8 @@ namespace KNmRDaneBD
         object g_data_out;
         string g_Txterror;
 
-        string g_valueA;
-        string g_valueB;
+        string g_servidor;
+        string g_puerto;
 
         #region IAppServer Members
 
@@ -359,7 +359,7 @@ namespace KNmRDaneBD
         private void InicializaServer()
         {
 
-                Set_Appserver(g_valueA, g_valueB); 
+                Set_Appserver(g_servidor, g_puerto); 
 
                 // Registro User y Password
 
@@ -374,13 +374,13 @@ namespace KNmRDaneBD
 
 
         #region IKNmRDane Members
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStPuerto)
         {
 
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = pStServidor;
+            g_puerto = pStPuerto;
 
-            com = new ServiceWrapper<IKNmRDaneWCF>(valueA ,valueB).Channel;
+            com = new ServiceWrapper<IKNmRDaneWCF>(pStServidor ,pStPuerto).Channel;
 
            
         }
