@@ -625,10 +625,7 @@ namespace KNmRDaneBD
                 object[] datavalues = (object[])pDataIN;
 
 
-                int result = com.GenerarRMT(datavalues);
-
-               
-                return result;
+                return com.GenerarRMT(datavalues);
             }
             catch (FaultException e)
             {
