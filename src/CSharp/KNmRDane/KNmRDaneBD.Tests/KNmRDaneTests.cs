@@ -74,7 +74,7 @@ namespace KNmRDaneBD.Tests
             return salida.ToString();
         }
 
-        #region Jobs
+        #region Llamadas de KNmRDane
 
         [Fact]
         public void ProgramLogin_inicia_la_sesion()
@@ -215,7 +215,7 @@ namespace KNmRDaneBD.Tests
 
         #endregion
 
-        #region Branches
+        #region Ramas y errores
 
         [Fact]
         public void ProgramLogin_rechazado_da_1_y_el_texto_del_servidor()
